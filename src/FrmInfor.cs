@@ -22,6 +22,7 @@ namespace IController
         public FrmInfor(IFCController Controller)
         {
             InitializeComponent();
+            _controller = Controller;
         }
 
         private void setTexts()
@@ -44,6 +45,7 @@ namespace IController
 
         private void FrmInfor_Load(object sender, EventArgs e)
         {
+            setTexts();
         }
 
         private void InitializeComponent()
