@@ -1,0 +1,287 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Windows.Forms;
+using IController;
+using PluginReader;
+using Xunit;
+
+// The controller keeps its current model in a static field, and the windows share one UI thread.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+namespace IController.Tests
+{
+    /// <summary>
+    /// Drives IFCController, Dialog and NewUI the way the host and the import windows do, on
+    /// data/sample.ifc: two walls (red) and a slab (blue) in millimetres, a proxy without readable
+    /// geometry, and a round and a rectangular manhole in the system "Sewer".
+    /// </summary>
+    public class ImportTests
+    {
+        static readonly string Sample = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", "sample.ifc");
+
+        static IFCController NewController()
+        {
+            IFCController controller = new IFCController();
+            foreach (string key in new[] { "Ready", "Move row up", "Move row down", "Breakline" })
+                controller.translations[key] = key;
+            controller.InitWorkingPath(Path.GetDirectoryName(Sample));
+            controller.setReaderEngine("IFCENGINE");
+            return controller;
+        }
+
+        static IFCController Load(string transform)
+        {
+            IFCController controller = NewController();
+            Assert.Equal(1, controller.settransformParams(transform));
+            Assert.True(controller.getModel(Sample, new List<MgdPluginGroup>()));
+            return controller;
+        }
+
+        static List<string> Groups(IFCController controller)
+        {
+            List<string> groups = new List<string>();
+            MgdPluginGroup group;
+            while ((group = controller.getNextGroup()) != null)
+                groups.Add(group.name);
+            return groups;
+        }
+
+        static List<VMSurface> Surfaces(IFCController controller, List<string> materials)
+        {
+            List<VMSurface> surfaces = new List<VMSurface>();
+            int info = 0, group = 0;
+            string material = string.Empty;
+            CUT_MODE cut = CUT_MODE.NO_CUT;
+            VMSurface surface;
+            while ((surface = controller.getNextSurface(ref info, ref group, ref material, ref cut)) != null)
+            {
+                surfaces.Add(surface);
+                materials.Add(material);
+            }
+            return surfaces;
+        }
+
+        static void AssertPoint(double x, double y, double z, C3dPoint3d p)
+        {
+            Assert.Equal(x, p.x, 6);
+            Assert.Equal(y, p.y, 6);
+            Assert.Equal(z, p.z, 6);
+        }
+
+        [Fact]
+        public void ImportGivesMaterialsGroupsAndTrianglesInMetresMovedByTheOrigin()
+        {
+            IFCController controller = Load("10;20;0|1;1;1|0;0;0|1");
+
+            List<string> materials = new List<string>();
+            MgdPluginMaterial material;
+            while ((material = controller.getNextMaterial()) != null)
+                materials.Add(material.name + " " + controller.getMaterialIndex(material.name));
+            Assert.Equal(new[] { "Wall-204,51,51 -1", "Slab-51,102,204 -2" }, materials);
+
+            Assert.Equal(new[] { "Sewer", "Slab", "Wall" }, Groups(controller));
+
+            List<string> surfaceMaterials = new List<string>();
+            List<VMSurface> surfaces = Surfaces(controller, surfaceMaterials);
+            Assert.Equal(new[] { "Slab", "Wall 1", "Wall 2" }, surfaces.Select(s => s.name));
+            Assert.Equal(new[] { "Slab-51,102,204", "Wall-204,51,51", "Wall-204,51,51" }, surfaceMaterials);
+            Assert.Equal(new[] { 12, 12, 20 }, surfaces.Select(s => controller.getTriangles(s).Count));
+            // The slab's corner (1000, 2000, -200) mm of the storey, in metres, plus the origin.
+            AssertPoint(11, 22, -0.2, controller.getTriangles(surfaces[0])[0].p1);
+            // Wall 2 is turned 90 degrees: its outline's y (0, 200, 1000 mm) runs along -x from x = 11.
+            Assert.Equal(new[] { 10.0, 10.8, 11.0 }, controller.getTriangles(surfaces[2]).SelectMany(t => new[] { t.p1, t.p2, t.p3 }).Select(p => Math.Round(p.x, 6)).Distinct().OrderBy(x => x));
+        }
+
+        [Fact]
+        public void ScaleThenRotationAboutXThenZReachTheTriangles()
+        {
+            IFCController controller = Load("0;0;0|2;1;1|90;0;90|1");
+            List<VMSurface> surfaces = Surfaces(controller, new List<string>());
+            // (1, 2, -0.2) scaled to (2, 2, -0.2), about x to (2, 0.2, 2), about z to (-0.2, 2, 2).
+            AssertPoint(-0.2, 2, 2, controller.getTriangles(surfaces[0])[0].p1);
+        }
+
+        [Fact]
+        public void InfosCarryTheIndexesOfTheirAttributes()
+        {
+            IFCController controller = Load("0;0;0|1;1;1|0;0;0|1");
+
+            List<string> infos = new List<string>();
+            string info = string.Empty, groupName = string.Empty;
+            int nGuid = 0;
+            GROUP_TYPE type = GROUP_TYPE.OTHER_GROUP;
+            List<int> attributes = new List<int>();
+            while (controller.getNextInfo(ref info, ref groupName, ref nGuid, ref type, ref attributes))
+                infos.Add(groupName + ":" + string.Join(",", attributes));
+            Assert.Equal(new[] { "Slab:6,7", "Wall:0,1,2", "Wall:3,4,5" }, infos);
+
+            List<string> types = new List<string>();
+            string name = string.Empty, unit = string.Empty;
+            int kind = 0;
+            while (controller.getNextAttributeType(ref name, ref kind, ref unit))
+                types.Add(name + " " + (IFCAttributeType)kind + " " + unit);
+            Assert.Equal(new[] { "FireRating Text ", "Thickness Real MILLIMETRE", "IsExternal Boolean " }, types);
+
+            List<string> values = new List<string>();
+            string value = string.Empty;
+            int typeIndex = 0;
+            while (controller.getNextAttribute(ref value, ref typeIndex))
+                values.Add(value + ":" + typeIndex);
+            Assert.Equal(new[] { "F90:0", "200:1", "True:2", "F30:0", "200:1", "False:2", "F90:0", "200:1" }, values);
+        }
+
+        [Fact]
+        public void ManholesAreRoundOrRectangularInTheirNetwork()
+        {
+            IFCController controller = Load("0;0;0|1;1;1|0;0;0|1");
+            List<C3dStruct> manholes = new List<C3dStruct>();
+            int info = 0, group = 0;
+            string material = string.Empty;
+            C3dStruct manhole;
+            while ((manhole = controller.getNextStruct(ref info, ref group, ref material)) != null)
+                manholes.Add(manhole);
+
+            Assert.Equal(2, manholes.Count);
+            Assert.IsType<CircleStruct>(manholes[0]);
+            Assert.Equal(1.0, manholes[0].getHeight(), 6);
+            Assert.Equal(1.0, manholes[0].getWidth(), 6);
+            AssertPoint(5, 5, -2.5, manholes[0].centerPoint);
+            Assert.Equal(-2.5, manholes[0].elevSump, 6);
+            Assert.Equal(0, manholes[0].elevRim, 6);
+            Assert.IsType<C3dStruct>(manholes[1]);
+            Assert.Equal(0.8, manholes[1].getWidth(), 6);
+            Assert.Equal(1.2, manholes[1].getHeight(), 6);
+            Assert.Equal(-2.0, manholes[1].elevSump, 6);
+            Assert.All(manholes, m => Assert.Equal("Sewer", m.pipeNetwork.name));
+        }
+
+        [Fact]
+        public void GroupingByAPropertyRegroupsTheSurfaces()
+        {
+            IFCController controller = Load("0;0;0|1;1;1|0;0;0|1");
+            controller.setGroupByProperty("IsExternal");
+            controller.initModels();
+
+            // The slab has no IsExternal: its group has an empty name, shown as " ".
+            Assert.Equal(new[] { " ", "False", "Sewer", "True" }, Groups(controller));
+            Assert.Equal(new[] { "Slab", "Wall 2", "Wall 1" }, Surfaces(controller, new List<string>()).Select(s => s.name));
+        }
+
+        [Fact]
+        public void ReadProblemsGoToTheErrorLog()
+        {
+            IFCController controller = Load("0;0;0|1;1;1|0;0;0|1");
+            Assert.Contains("#91 IFCBOOLEANCLIPPINGRESULT", controller.currentModel.reader.errorLog.ToString());
+
+            List<string> lines = File.ReadAllLines(Sample).ToList();
+            int bad = lines.FindIndex(l => l.StartsWith("#34="));
+            lines[bad] = lines[bad].Replace(");", ";");
+            string file = Path.Combine(Path.GetTempPath(), "malformed.ifc");
+            File.WriteAllLines(file, lines);
+
+            controller = NewController();
+            Assert.False(controller.getModel(file, new List<MgdPluginGroup>()));
+            // setModel keeps the model that failed to read, with its log.
+            Assert.True(controller.setModel(file, new List<MgdPluginGroup>(), "malformed", Model.GroupByObjType, true));
+            Assert.Contains("line " + (bad + 1) + ":", controller.currentModel.reader.errorLog.ToString());
+            Assert.Null(controller.getNextGroup());
+        }
+
+        [Fact]
+        public void InfoWindowShowsTheTranslatedTexts()
+        {
+            IFCController controller = NewController();
+            controller.translations["Infors"] = "Meldungen";
+            controller.translations["Close"] = "Schliessen";
+            using (FrmInfor window = new FrmInfor(controller))
+            {
+                window.Show();
+                Assert.Equal("Meldungen", window.Text);
+                Assert.Equal("Schliessen", window.Controls.Find("btnClose", true)[0].Text);
+            }
+        }
+
+        static T Find<T>(Control form, string name) where T : Control
+        {
+            return (T)form.Controls.Find(name, true)[0];
+        }
+
+        [Fact]
+        public void DialogReadsTheTypedFileAndHandsItsGridToTheModel()
+        {
+            IFCController controller = NewController();
+            controller.materialList.Add("B_Col_DBlue");
+            using (Dialog dialog = new Dialog(controller))
+            {
+                dialog.oldGroups = new List<MgdPluginGroup>();
+                dialog.Show();
+                Find<TextBox>(dialog, "txtFile").Text = Sample;
+                Find<Button>(dialog, "btnReload").PerformClick();
+
+                DataGridView grid = Find<DataGridView>(dialog, "dataGridGroups");
+                Assert.Equal(new[] { "Sewer", "Slab", "Wall" }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Group"].Value));
+                grid.Rows[1].Cells["Selected"].Value = false;
+                grid.Rows[2].Cells["Material"].Value = "B_Col_DBlue";
+                Find<Button>(dialog, "btnOk").PerformClick();
+
+                Assert.Equal(DialogResult.OK, dialog.DialogResult);
+                Assert.Equal(new[] { "Sewer True", "Slab False", "Wall True B_Col_DBlue" },
+                    controller.getGroups().Select(g => g.name + " " + g.selected + (g.materialName == "<Object Color>" ? "" : " " + g.materialName)));
+            }
+        }
+
+        [Fact]
+        public void NewUIListsTheGroupsAndHandsTheUncheckedRowToTheModel()
+        {
+            IFCController controller = Load("0;0;0|1;1;1|0;0;0|1");
+            using (NewUI window = new NewUI(controller))
+            {
+                window.oldGroups = new List<MgdPluginGroup>();
+                window.Show();
+                TreeListView list = Find<TreeListView>(window, "listViewGroup");
+                Assert.Equal(3, list.Items.Count);
+                Assert.Equal(new[] { "Sewer <Object Color> True", "Slab <Object Color> True", "Wall <Object Color> True" },
+                    Enumerable.Range(0, 3).Select(i => list.Items[i].Text + " " + list.Items[i].SubItems[1].Text + " " + list.Items[i].Checked));
+
+                list.Items[1].Checked = false;
+                Find<Button>(window, "btnImport").PerformClick();
+
+                Assert.Equal(DialogResult.OK, window.DialogResult);
+                Assert.Equal(new[] { "Sewer True", "Slab False", "Wall True" }, controller.getGroups().Select(g => g.name + " " + g.selected));
+            }
+        }
+
+        [Fact]
+        public void TreeListViewSortsExpandsAndChecksRecursively()
+        {
+            using (Form form = new Form())
+            {
+                TreeListView list = new TreeListView();
+                list.CheckBoxes = CheckBoxesTypes.Recursive;
+                list.Comparer = new TreeListViewItemCollection.TreeListViewItemCollectionComparer { Column = 0, SortOrder = SortOrder.Ascending };
+                form.Controls.Add(list);
+                form.Show();
+
+                TreeListViewItem b = list.Items.Add(new TreeListViewItem("b"));
+                list.Items.Add(new TreeListViewItem("c"));
+                list.Items.Add(new TreeListViewItem("a"));
+                TreeListViewItem child = b.Items.Add(new TreeListViewItem("b1"));
+                Assert.Equal(new[] { "a", "b", "c" }, ((ListView)list).Items.Cast<ListViewItem>().Select(i => i.Text));
+
+                TreeListViewItem expanded = null;
+                list.AfterExpand += (sender, e) => expanded = e.Item;
+                b.Expand();
+                Assert.Same(b, expanded);
+                Assert.Same(b, child.Parent);
+                Assert.Equal(new[] { "a", "b", "b1", "c" }, ((ListView)list).Items.Cast<ListViewItem>().Select(i => i.Text));
+
+                b.Checked = true;
+                Assert.True(child.Checked);
+                b.Checked = false;
+                Assert.False(child.Checked);
+            }
+        }
+    }
+}
