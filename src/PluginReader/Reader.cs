@@ -129,12 +129,7 @@ namespace PluginReader
                 isRead = true;
             }
 
-            surfaces.Clear();
-            newcolors.Clear();
-            ListIFCAttributeType.Clear();
-            ListIFCAttributeValue.Clear();
-            structs.Clear();
-            pipeNetworks.Clear();
+            ClearItems();
 
             double unit = autoScale ? _file.LengthUnit : 1;
             Message(1, _file.Objects.Count, Translate("Reading IFC objects"));
@@ -269,7 +264,7 @@ namespace PluginReader
             return ListIFCAttributeType.Select(a => a.name).OrderBy(n => n, StringComparer.Ordinal).ToList();
         }
 
-        public void CleanData()
+        private void ClearItems()
         {
             surfaces.Clear();
             newcolors.Clear();
@@ -277,6 +272,11 @@ namespace PluginReader
             ListIFCAttributeValue.Clear();
             structs.Clear();
             pipeNetworks.Clear();
+        }
+
+        public void CleanData()
+        {
+            ClearItems();
             _file = null;
             isRead = false;
         }
