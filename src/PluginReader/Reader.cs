@@ -215,11 +215,9 @@ namespace PluginReader
         /// </summary>
         private void AddStruct(IfcObject o, List<C3dPoint3d> points, double unit)
         {
-            C3dStruct manhole;
-            if (o.ProfileKind == "Circle")
-                manhole = new CircleStruct { diameter = o.ProfileWidth * unit * mScale.x };
-            else
-                manhole = new C3dStruct { width = o.ProfileWidth * unit * mScale.x, height = o.ProfileHeight * unit * mScale.y };
+            C3dStruct manhole = o.ProfileKind == "Circle" ? new CircleStruct() : new C3dStruct();
+            manhole.width = o.ProfileWidth * unit * mScale.x;
+            manhole.height = o.ProfileKind == "Circle" ? manhole.width : o.ProfileHeight * unit * mScale.y;
             manhole.name = o.Name ?? string.Empty;
             manhole.centerPoint = Transform(o.Origin, 0, unit);
             manhole.elevSump = points.Count > 0 ? points.Min(p => p.z) : manhole.centerPoint.z;

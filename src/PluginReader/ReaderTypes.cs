@@ -93,33 +93,22 @@ namespace PluginReader
         public double width;
         public double height;
 
-        public virtual double getHeight()
+        public double getHeight()
         {
             return height;
         }
 
-        public virtual double getWidth()
+        public double getWidth()
         {
             return width;
         }
     }
 
     /// <summary>
-    /// A round manhole: height and width are both its diameter.
+    /// A round manhole: width and height are both its diameter.
     /// </summary>
     public class CircleStruct : C3dStruct
     {
-        public double diameter;
-
-        public override double getHeight()
-        {
-            return diameter;
-        }
-
-        public override double getWidth()
-        {
-            return diameter;
-        }
     }
 
     public class IFCConfiguration
