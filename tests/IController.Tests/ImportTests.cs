@@ -24,6 +24,8 @@ namespace IController.Tests
         static IFCController NewController()
         {
             IFCController controller = new IFCController();
+            // The current model is static: each test starts, as the host does, without one.
+            controller.currentModel = null;
             foreach (string key in new[] { "Ready", "Move row up", "Move row down", "Breakline" })
                 controller.translations[key] = key;
             controller.InitWorkingPath(Path.GetDirectoryName(Sample));
@@ -208,18 +210,23 @@ namespace IController.Tests
             return (T)form.Controls.Find(name, true)[0];
         }
 
+        static Dialog ShowDialogWithSample(IFCController controller)
+        {
+            Dialog dialog = new Dialog(controller);
+            dialog.oldGroups = new List<MgdPluginGroup>();
+            dialog.Show();
+            Find<TextBox>(dialog, "txtFile").Text = Sample;
+            Find<Button>(dialog, "btnReload").PerformClick();
+            return dialog;
+        }
+
         [Fact]
         public void DialogReadsTheTypedFileAndHandsItsGridToTheModel()
         {
             IFCController controller = NewController();
             controller.materialList.Add("B_Col_DBlue");
-            using (Dialog dialog = new Dialog(controller))
+            using (Dialog dialog = ShowDialogWithSample(controller))
             {
-                dialog.oldGroups = new List<MgdPluginGroup>();
-                dialog.Show();
-                Find<TextBox>(dialog, "txtFile").Text = Sample;
-                Find<Button>(dialog, "btnReload").PerformClick();
-
                 DataGridView grid = Find<DataGridView>(dialog, "dataGridGroups");
                 Assert.Equal(new[] { "Sewer", "Slab", "Wall" }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Group"].Value));
                 grid.Rows[1].Cells["Selected"].Value = false;
