@@ -1847,7 +1847,6 @@ using IController.Properties;
             // btnOk
             // 
             this.btnOk.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Bottom | System.Windows.Forms.AnchorStyles.Right)));
-            this.btnOk.DialogResult = System.Windows.Forms.DialogResult.OK;
             this.btnOk.Location = new System.Drawing.Point(529, 408);
             this.btnOk.Name = "btnOk";
             this.btnOk.Size = new System.Drawing.Size(81, 23);

@@ -240,6 +240,45 @@ namespace IController.Tests
         }
 
         [Fact]
+        public void DialogStaysOpenOnAnInvalidOriginAndImportsTheCorrectedOne()
+        {
+            IFCController controller = NewController();
+            using (Dialog dialog = ShowDialogWithSample(controller))
+            {
+                Find<TextBox>(dialog, "txtOrigo").Text = "1;x;0";
+                int messages = 0;
+                using (Timer closer = new Timer { Interval = 200 })
+                {
+                    // Closes the message box that OK shows.
+                    closer.Tick += (sender, e) =>
+                    {
+                        foreach (Form form in Application.OpenForms.Cast<Form>().Where(f => f != dialog).ToList())
+                        {
+                            form.Close();
+                            messages++;
+                        }
+                    };
+                    closer.Start();
+                    Find<Button>(dialog, "btnOk").PerformClick();
+                }
+
+                Assert.Equal(1, messages);
+                Assert.Equal(DialogResult.None, dialog.DialogResult);
+                Assert.True(dialog.Visible);
+                Assert.Equal("1;x;0", Find<TextBox>(dialog, "txtOrigo").Text);
+
+                Find<TextBox>(dialog, "txtOrigo").Text = "1;2;0";
+                Find<Button>(dialog, "btnOk").PerformClick();
+                Assert.Equal(DialogResult.OK, dialog.DialogResult);
+                // The host then sets the chosen model again and re-reads its models with the transform.
+                controller.setModel(controller.getCurrentModelName(), controller.getGroups(), controller.MainGroup, controller.currentModel.GroupBy, true);
+                controller.initModels();
+                // The slab's corner (1, 2, -0.2) m plus the corrected origin.
+                AssertPoint(2, 4, -0.2, controller.getTriangles(Surfaces(controller, new List<string>())[0])[0].p1);
+            }
+        }
+
+        [Fact]
         public void NewUIListsTheGroupsAndHandsTheUncheckedRowToTheModel()
         {
             IFCController controller = Load("0;0;0|1;1;1|0;0;0|1");
