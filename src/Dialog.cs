@@ -1682,7 +1682,13 @@ using IController.Properties;
             if (!ok)
             {
                 System.Threading.Thread.Sleep(2000);
-                _controller.currentModel.reader.LogError("Can not read " + txtFile.Text);
+                if (_controller.currentModel != null)
+                    _controller.currentModel.reader.LogError("Can not read " + txtFile.Text);
+                else
+                {
+                    errorLog = "Can not read file: " + txtFile.Text;
+                    btnInfo.BackColor = Color.Gray;
+                }
             }
             else
             {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Linq;
 using System.Windows.Forms;
@@ -275,6 +276,31 @@ namespace IController.Tests
                 controller.initModels();
                 // The slab's corner (1, 2, -0.2) m plus the corrected origin.
                 AssertPoint(2, 4, -0.2, controller.getTriangles(Surfaces(controller, new List<string>())[0])[0].p1);
+            }
+        }
+
+        [Fact]
+        public void DialogReportsAFileItCanNotReadAndThenReadsAGoodOne()
+        {
+            IFCController controller = NewController();
+            using (Dialog dialog = new Dialog(controller))
+            {
+                dialog.oldGroups = new List<MgdPluginGroup>();
+                dialog.Show();
+                string missing = Path.Combine(Path.GetTempPath(), "nothere", "missing.ifc");
+                Find<TextBox>(dialog, "txtFile").Text = missing;
+                Find<Button>(dialog, "btnReload").PerformClick();
+
+                Button info = Find<Button>(dialog, "btnInfo");
+                Assert.Equal(Color.Gray, info.BackColor);
+                info.PerformClick();
+                FrmInfor infos = Application.OpenForms.OfType<FrmInfor>().Single();
+                Assert.Equal("Can not read file: " + missing, infos.txtErrors.Text);
+                infos.Close();
+
+                Find<TextBox>(dialog, "txtFile").Text = Sample;
+                Find<Button>(dialog, "btnReload").PerformClick();
+                Assert.Equal(3, Find<DataGridView>(dialog, "dataGridGroups").Rows.Count);
             }
         }
 
