@@ -1248,7 +1248,7 @@ using IController.Properties;
                 checkAllSelected(true);
             else
                 if (cellIx == 1)
-                    checkAllModify(true);
+                    checkAllSelected(true);
         }
 
         /// <summary>
@@ -1306,7 +1306,7 @@ using IController.Properties;
                 checkAllSelected(false);
             else
                 if (cellIx == 1)
-                    checkAllModify(false);
+                    checkAllSelected(false);
         }
 
         private void cntMenuSetSameMaterial_Click(object sender, EventArgs e)

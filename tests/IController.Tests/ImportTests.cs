@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Windows.Forms;
 using IController;
 using PluginReader;
@@ -301,6 +302,24 @@ namespace IController.Tests
                 Find<TextBox>(dialog, "txtFile").Text = Sample;
                 Find<Button>(dialog, "btnReload").PerformClick();
                 Assert.Equal(3, Find<DataGridView>(dialog, "dataGridGroups").Rows.Count);
+            }
+        }
+
+        [Fact]
+        public void CheckAllAndUncheckAllFromTheSubGroupColumnSetSelected()
+        {
+            IFCController controller = NewController();
+            using (Dialog dialog = ShowDialogWithSample(controller))
+            {
+                DataGridView grid = Find<DataGridView>(dialog, "dataGridGroups");
+                // The pointer enters a cell of the Sub group column, as before a right click there.
+                typeof(DataGridView).GetMethod("OnCellMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(grid, new object[] { new DataGridViewCellEventArgs(1, 0) });
+                Func<string, ToolStripMenuItem> item = name => (ToolStripMenuItem)typeof(Dialog).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog);
+
+                item("cntxMenuUnCheckAll").PerformClick();
+                Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.False((bool)r.Cells["Selected"].Value));
+                item("cntxMenuCheckAll").PerformClick();
+                Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.True((bool)r.Cells["Selected"].Value));
             }
         }
 
