@@ -529,16 +529,9 @@ namespace IfcEngine
                 int line = _line;
                 if (!int.TryParse(Word(), out entity.Id)) throw Error("instance number expected");
                 Expect('=');
-                if (Peek() == '(')
-                {
-                    entity.Type = string.Empty;
-                    entity.Args = List();
-                }
-                else
-                {
-                    entity.Type = Word();
-                    entity.Args = List();
-                }
+                // Word() gives the empty type of a complex instance #n=(...).
+                entity.Type = Word();
+                entity.Args = List();
                 Expect(';');
                 if (entities.ContainsKey(entity.Id)) throw new IfcParseException(line, "#" + entity.Id + " defined twice");
                 entities[entity.Id] = entity;
