@@ -956,12 +956,14 @@ namespace IController
 
                     group = _groups.Find(g => (g.type == GROUP_TYPE.NETWORK) && g.selected && g.name.Equals(groupName));
 
-                    // When no group matches, the cursor is not advanced.
+                    // A structure whose network group is unselected or missing is skipped.
                     if ((group != null) && group.selected)
                     {
                         if (_structInfos.ContainsKey(_structIndex)) InfoIndex = _structInfos[_structIndex];
-                        _structIndex++;
                     }
+                    else
+                        imStruct = null;
+                    _structIndex++;
                 }
 
                 if (group == null)

@@ -67,6 +67,17 @@ namespace IController.Tests
             return surfaces;
         }
 
+        static List<C3dStruct> Manholes(IFCController controller)
+        {
+            List<C3dStruct> manholes = new List<C3dStruct>();
+            int info = 0, group = 0;
+            string material = string.Empty;
+            C3dStruct manhole;
+            while ((manhole = controller.getNextStruct(ref info, ref group, ref material)) != null)
+                manholes.Add(manhole);
+            return manholes;
+        }
+
         static void AssertPoint(double x, double y, double z, C3dPoint3d p)
         {
             Assert.Equal(x, p.x, 6);
@@ -140,12 +151,7 @@ namespace IController.Tests
         public void ManholesAreRoundOrRectangularInTheirNetwork()
         {
             IFCController controller = Load("0;0;0|1;1;1|0;0;0|1");
-            List<C3dStruct> manholes = new List<C3dStruct>();
-            int info = 0, group = 0;
-            string material = string.Empty;
-            C3dStruct manhole;
-            while ((manhole = controller.getNextStruct(ref info, ref group, ref material)) != null)
-                manholes.Add(manhole);
+            List<C3dStruct> manholes = Manholes(controller);
 
             Assert.Equal(2, manholes.Count);
             Assert.IsType<CircleStruct>(manholes[0]);
@@ -159,6 +165,14 @@ namespace IController.Tests
             Assert.Equal(1.2, manholes[1].getHeight(), 6);
             Assert.Equal(-2.0, manholes[1].elevSump, 6);
             Assert.All(manholes, m => Assert.Equal("Sewer", m.pipeNetwork.name));
+
+            // MH 1 in no system goes to the network "Pipe Network", which the host's saved groups
+            // leave unselected: the manholes after it still come.
+            string file = Path.Combine(Path.GetTempPath(), "unassigned.ifc");
+            File.WriteAllText(file, File.ReadAllText(Sample).Replace("(#140,#150)", "(#150)"));
+            controller = NewController();
+            Assert.True(controller.getModel(file, new List<MgdPluginGroup> { new MgdPluginGroup("Pipe Network", "", CUT_MODE.NO_CUT, GROUP_TYPE.NETWORK, false, false, 1) }));
+            Assert.Equal(new[] { "MH 2" }, Manholes(controller).Select(m => m.name));
         }
 
         [Fact]
