@@ -1075,7 +1075,8 @@ using IController.Properties;
             try
             {
                 // The model's groups are rebuilt from the grid rows, so any reordering done with
-                // the move buttons becomes the order of the groups.
+                // the move buttons becomes the order of the groups. Each keeps the type it had.
+                List<MgdPluginGroup> previous = new List<MgdPluginGroup>(_controller.currentModel.groups);
                 _controller.currentModel.groups.Clear();
                 
             
@@ -1087,7 +1088,8 @@ using IController.Properties;
                 {
                    DataRow dsRow =_dt.Rows[i];
                     CUT_MODE cm = CUT_MODE.NO_CUT;
-                    GROUP_TYPE gt = GROUP_TYPE.SURFACE;
+                    MgdPluginGroup old = previous.Find(g => g.name == dsRow["Group"].ToString());
+                    GROUP_TYPE gt = old != null ? old.type : GROUP_TYPE.SURFACE;
 
                     MgdPluginGroup groupNew = new
                         MgdPluginGroup(

@@ -597,6 +597,8 @@ namespace IController
             // with OK.
             try
             {
+                // Each group keeps the type it had.
+                List<MgdPluginGroup> previous = new List<MgdPluginGroup>(_controller.currentModel.groups);
                 _controller.currentModel.groups.Clear();
                 int r = 1;
                 for (int j = 0; j < listViewGroup.Items.Count; j++)
@@ -609,7 +611,8 @@ namespace IController
 
                     // r grows by one per row and by one more per checked row, e.g. rows checked,
                     // unchecked, checked get 1, 3 and 4.
-                    MgdPluginGroup g = new MgdPluginGroup(groupName, materialName, CUT_MODE.NO_CUT, GROUP_TYPE.SURFACE, selected, true, r++);
+                    MgdPluginGroup old = previous.Find(p => p.name == groupName);
+                    MgdPluginGroup g = new MgdPluginGroup(groupName, materialName, CUT_MODE.NO_CUT, old != null ? old.type : GROUP_TYPE.SURFACE, selected, true, r++);
                     _controller.currentModel.groups.Add(g);
                     if (selected)
                         r++;

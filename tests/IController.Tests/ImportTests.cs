@@ -78,6 +78,16 @@ namespace IController.Tests
             return manholes;
         }
 
+        /// <summary>
+        /// What the host does after the import window's OK: it sets the chosen model again with
+        /// the window's groups and re-reads its models.
+        /// </summary>
+        static void HostSetsTheChosenModel(IFCController controller)
+        {
+            controller.setModel(controller.getCurrentModelName(), controller.getGroups(), controller.MainGroup, controller.currentModel.GroupBy, true);
+            controller.initModels();
+        }
+
         static void AssertPoint(double x, double y, double z, C3dPoint3d p)
         {
             Assert.Equal(x, p.x, 6);
@@ -245,13 +255,17 @@ namespace IController.Tests
             {
                 DataGridView grid = Find<DataGridView>(dialog, "dataGridGroups");
                 Assert.Equal(new[] { "Sewer", "Slab", "Wall" }, grid.Rows.Cast<DataGridViewRow>().Select(r => r.Cells["Group"].Value));
+                grid.Rows[0].Cells["Selected"].Value = false;
                 grid.Rows[1].Cells["Selected"].Value = false;
                 grid.Rows[2].Cells["Material"].Value = "B_Col_DBlue";
                 Find<Button>(dialog, "btnOk").PerformClick();
 
                 Assert.Equal(DialogResult.OK, dialog.DialogResult);
-                Assert.Equal(new[] { "Sewer True", "Slab False", "Wall True B_Col_DBlue" },
+                Assert.Equal(new[] { "Sewer False", "Slab False", "Wall True B_Col_DBlue" },
                     controller.getGroups().Select(g => g.name + " " + g.selected + (g.materialName == "<Object Color>" ? "" : " " + g.materialName)));
+                // The unchecked network stays a network: none of its manholes is imported.
+                HostSetsTheChosenModel(controller);
+                Assert.Empty(Manholes(controller));
             }
         }
 
@@ -287,8 +301,7 @@ namespace IController.Tests
                 Find<Button>(dialog, "btnOk").PerformClick();
                 Assert.Equal(DialogResult.OK, dialog.DialogResult);
                 // The host then sets the chosen model again and re-reads its models with the transform.
-                controller.setModel(controller.getCurrentModelName(), controller.getGroups(), controller.MainGroup, controller.currentModel.GroupBy, true);
-                controller.initModels();
+                HostSetsTheChosenModel(controller);
                 // The slab's corner (1, 2, -0.2) m plus the corrected origin.
                 AssertPoint(2, 4, -0.2, controller.getTriangles(Surfaces(controller, new List<string>())[0])[0].p1);
             }
@@ -350,11 +363,15 @@ namespace IController.Tests
                 Assert.Equal(new[] { "Sewer <Object Color> True", "Slab <Object Color> True", "Wall <Object Color> True" },
                     Enumerable.Range(0, 3).Select(i => list.Items[i].Text + " " + list.Items[i].SubItems[1].Text + " " + list.Items[i].Checked));
 
+                list.Items[0].Checked = false;
                 list.Items[1].Checked = false;
                 Find<Button>(window, "btnImport").PerformClick();
 
                 Assert.Equal(DialogResult.OK, window.DialogResult);
-                Assert.Equal(new[] { "Sewer True", "Slab False", "Wall True" }, controller.getGroups().Select(g => g.name + " " + g.selected));
+                Assert.Equal(new[] { "Sewer False", "Slab False", "Wall True" }, controller.getGroups().Select(g => g.name + " " + g.selected));
+                // The unchecked network stays a network: none of its manholes is imported.
+                HostSetsTheChosenModel(controller);
+                Assert.Empty(Manholes(controller));
             }
         }
 
