@@ -1960,6 +1960,7 @@ using IController.Properties;
             // 
             // cntxMenuSetSameCutMode
             // 
+            this.cntxMenuSetSameCutMode.Enabled = false;
             this.cntxMenuSetSameCutMode.Name = "cntxMenuSetSameCutMode";
             this.cntxMenuSetSameCutMode.Size = new System.Drawing.Size(184, 22);
             this.cntxMenuSetSameCutMode.Text = "Set Same Cut Mode";

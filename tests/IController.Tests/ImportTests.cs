@@ -333,7 +333,7 @@ namespace IController.Tests
         }
 
         [Fact]
-        public void CheckAllAndUncheckAllFromTheSubGroupColumnSetSelected()
+        public void GridMenuChecksAllFromTheSubGroupColumnAndHasNoCutModeToSet()
         {
             IFCController controller = NewController();
             using (Dialog dialog = ShowDialogWithSample(controller))
@@ -347,6 +347,14 @@ namespace IController.Tests
                 Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.False((bool)r.Cells["Selected"].Value));
                 item("cntxMenuCheckAll").PerformClick();
                 Assert.All(grid.Rows.Cast<DataGridViewRow>(), r => Assert.True((bool)r.Cells["Selected"].Value));
+
+                // Over a row header Windows raises CellMouseEnter with column -1 (Mono raises none):
+                // the menu then opens with the cut mode item off, as the grid has no cut mode.
+                typeof(Dialog).GetMethod("dataGridGroups_CellMouseEnter", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(dialog, new object[] { grid, new DataGridViewCellEventArgs(-1, 0) });
+                ContextMenuStrip menu = grid.ContextMenuStrip;
+                menu.Show(grid, 5, 30);
+                Assert.False(item("cntxMenuSetSameCutMode").Enabled);
+                menu.Close();
             }
         }
 
