@@ -1678,8 +1678,8 @@ using IController.Properties;
             
             _controller.setReaderEngine(fileEngine);
             
-            _controller.initModel(txtFile.Text, oldGroups);
-            bool ok = _controller.getModel(txtFile.Text, oldGroups);
+            _controller.initModel(fileToRead, oldGroups);
+            bool ok = _controller.getModel(fileToRead, oldGroups);
 
             if (!ok)
             {

@@ -500,9 +500,9 @@ namespace IController
             
             _controller.setReaderEngine(iregine);
             
-            _controller.initModel(txtFile.Text, oldGroups);
+            _controller.initModel(s, oldGroups);
 
-            bool createdModel = _controller.getModel(txtFile.Text, oldGroups);
+            bool createdModel = _controller.getModel(s, oldGroups);
             if (!createdModel)
             {
                 // Waits two seconds before reporting a failed read.
