@@ -564,9 +564,8 @@ namespace IController
             catch (Exception ex)
             {
                 System.Windows.Forms.MessageBox.Show(ex.Message + ex.StackTrace);
+                return false;
             }
-            // Returns true even when an exception was caught above; only the explicit checks
-            // return false.
             return true;
         }
 
