@@ -946,8 +946,8 @@ namespace IController
                             // coordinates so the material combo covers the cell.
                             Point p2 = this.listViewGroup.PointToScreen(new Point(r.Left, r.Top));
                             p2 = this.PointToClient(p2);
-                            cbxMaterials.Visible = true;
                             cbxMaterials.Text = listViewGroup.SelectedItems[0].SubItems[iGMaterial].Text;
+                            cbxMaterials.Visible = true;
                             cbxMaterials.SetBounds(p2.X, p2.Y, r.Width, r.Height);
                             cbxMaterials.BringToFront();
 
@@ -1076,6 +1076,7 @@ namespace IController
                         area.left = 0;
                         if (SendMessage(listViewGroup.Handle, LVM_GETSUBITEMRECT, item.Index, ref area) != 0)
                         {
+                            r = new Rectangle(area.left, area.top, area.right - area.left, area.bottom - area.top);
                             // Find the region of the Tree indent
                             if (hitPoint.X < area.left)
                             {
@@ -1092,7 +1093,6 @@ namespace IController
                                 success = true;
                                 break;
                             }
-                            r = new Rectangle(area.left, area.top, area.right - area.left, area.bottom - area.top);
                         }
                     }
                 }
