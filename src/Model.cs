@@ -981,7 +981,7 @@ namespace IController
 
         public static unsafe int GetHashCode32(string s)
         {
-            fixed (char* str = s.ToCharArray())
+            fixed (char* str = s)
             {
                 char* chPtr = str;
 
