@@ -465,7 +465,8 @@ namespace IController
             _breaklineInfos.Clear();
             _alignmentInfos.Clear();
             _pipeInfos.Clear();
-            _structInfos.Clear();
+            _surfaceInfos.Clear();
+            _alignmentLineInfos.Clear();
             _groups.Clear();
             _oldGroups.Clear();
 
@@ -535,7 +536,7 @@ namespace IController
                     if (!listUserMaterial.ContainsKey(color.Key))
                     {
                         UserMaterial userColor = new UserMaterial();
-                        userColor.name = color.ToString();
+                        userColor.name = color.Key;
                         userColor.color = color.Value;
                         listUserMaterial.Add(color.Key, userColor);
                     }
