@@ -744,7 +744,7 @@ namespace IController
         }
 
         /// <summary>
-        /// Searches all groups for the item and updates the swatch of each child that matches it.
+        /// Searches all groups for the item and updates the swatch of each of its children.
         /// </summary>
         public void UpdateSubsColor(TreeListViewItem item)
         {
@@ -752,7 +752,7 @@ namespace IController
             {
                 for (int j = 0; j < listViewGroup.Items[i].Items.Count; j++)
                 {
-                    if (listViewGroup.Items[i].Items[j] == item)
+                    if (listViewGroup.Items[i] == item)
                     {
                         OAKListView.LV_ITEM theItem = new OAKListView.LV_ITEM();
 
@@ -818,6 +818,8 @@ namespace IController
                 e.Graphics.DrawString(
                     cmb.Items[e.Index].ToString(),
                     f, sb, e.Bounds);
+                if (f != e.Font)
+                    f.Dispose();
                 e.DrawFocusRectangle();
             }
         }
