@@ -540,8 +540,8 @@ namespace IController
                         try
                         {
                             // A file with the same name anywhere under the working folder is taken
-                            // first, and the first match wins. The dialog opens only when the
-                            // search finds nothing.
+                            // first, and the first match wins. The dialog opens when the search
+                            // finds nothing or fails.
                             DirectoryInfo di = new DirectoryInfo(workingpath);
                             FileInfo[] fi = di.GetFiles(filePath, SearchOption.AllDirectories);
                             if (fi.Length >= 1)
@@ -559,6 +559,9 @@ namespace IController
                         }
                         catch (Exception e)
                         {
+                            dlg.FileName = filePath;
+                            if (System.Windows.Forms.DialogResult.OK == dlg.ShowDialog())
+                                filePath = dlg.FileName;
                         }
 
                     }
