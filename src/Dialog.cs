@@ -534,9 +534,9 @@ using IController.Properties;
                         // round-trip, because HttpUtility.UrlDecode turns '+' into a space.
                         // Without it, "a+b.ifc" would come back as "a b.ifc". The marker is put
                         // back to '+' only after decoding.
-                        String foo = "Acb2Zxy01Km"; //unlikely character sequence in filename
-                          realFileName = realFileName.Replace("+", foo);   //            
-                         realBasePath = realBasePath.Replace("+", foo);
+                        String plusMarker = "Acb2Zxy01Km"; //unlikely character sequence in filename
+                          realFileName = realFileName.Replace("+", plusMarker);   //            
+                         realBasePath = realBasePath.Replace("+", plusMarker);
 
                         Uri fileUri = new Uri(realFileName);
                         Uri baseUri = new Uri(realBasePath);
@@ -550,7 +550,7 @@ using IController.Properties;
                         // decoding unchanged and is restored on the next line.
                         relPath = HttpUtility.UrlDecode(relPath);
                         
-                         relPath = relPath.Replace(foo, "+");
+                         relPath = relPath.Replace(plusMarker, "+");
 
                         // When the file is on a different drive or share, MakeRelativeUri returns
                         // an absolute "file:" URI instead of a relative one. The scheme is
@@ -616,16 +616,16 @@ using IController.Properties;
                     string absBasePath = worjingpath;
                     if (!worjingpath.EndsWith("/") && !worjingpath.EndsWith("\\"))
                         absBasePath += "/";
-                    String foo = "Acb2Zxy01Km";
-                    Uri baseUri = new Uri(absBasePath.Replace("+", foo));
+                    String plusMarker = "Acb2Zxy01Km";
+                    Uri baseUri = new Uri(absBasePath.Replace("+", plusMarker));
                     // Make a proper relative path into an absolute path
-                    Uri contentFileUri = new Uri(baseUri, txtFile.Text.Replace("+", foo));
+                    Uri contentFileUri = new Uri(baseUri, txtFile.Text.Replace("+", plusMarker));
                     // LocalPath turns the combined file URI back into a Windows path. It is then
                     // decoded and the marker is restored to '+'.
                     String contentFilePath = contentFileUri.LocalPath;
 
                     contentFilePath = HttpUtility.UrlDecode(contentFilePath);
-                    contentFilePath = contentFilePath.Replace(foo, "+");
+                    contentFilePath = contentFilePath.Replace(plusMarker, "+");
                     fileNameStr = contentFilePath;
                     ok = _controller.getModel(contentFilePath, oldGroups);
                 }
@@ -927,9 +927,9 @@ using IController.Properties;
                     if (basePath.Contains(@":\")
                         || basePath.Contains(@"\\"))  //remote path
                     {
-                        String foo = "Acb2Zxy01Km"; //unlikely character sequence in filename
-                        String realFileName = _controller.currentModel.filePath.Replace("+", foo);
-                        String realBasePath = basePath.Replace("+", foo);
+                        String plusMarker = "Acb2Zxy01Km"; //unlikely character sequence in filename
+                        String realFileName = _controller.currentModel.filePath.Replace("+", plusMarker);
+                        String realBasePath = basePath.Replace("+", plusMarker);
 
                         Uri fileUri = new Uri(realFileName);
                         Uri baseUri = new Uri(realBasePath);
@@ -938,7 +938,7 @@ using IController.Properties;
                         string relPath = baseUri.MakeRelativeUri(fileUri).ToString();
                         
                         relPath = HttpUtility.UrlDecode(relPath);
-                        relPath = relPath.Replace(foo, "+");
+                        relPath = relPath.Replace(plusMarker, "+");
                         this.txtFile.Text = relPath;
                         
                         
@@ -1640,17 +1640,17 @@ using IController.Properties;
 
             if (worjingpath.Contains(@":\"))
             {
-                String foo = "Acb2Zxy01Km"; //unlikely character sequence in filename
+                String plusMarker = "Acb2Zxy01Km"; //unlikely character sequence in filename
 
-                Uri fileUri = new Uri(fileToRead.Replace("+", foo));
-                Uri baseUri = new Uri(worjingpath.Replace("+", foo));
+                Uri fileUri = new Uri(fileToRead.Replace("+", plusMarker));
+                Uri baseUri = new Uri(worjingpath.Replace("+", plusMarker));
 
                 Uri relUri = baseUri.MakeRelativeUri(fileUri);
                 string relPath = baseUri.MakeRelativeUri(fileUri).ToString();
                
                 relPath = HttpUtility.UrlDecode(relPath);
                 
-                relPath = relPath.Replace(foo, "+");
+                relPath = relPath.Replace(plusMarker, "+");
                 txtFile.Text = relPath;
                 int last = worjingpath.LastIndexOf("\\");
                 if (last > 0)

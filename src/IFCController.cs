@@ -320,14 +320,14 @@ namespace IController
                         // "+" is swapped for a marker before building the Uri and put back after
                         // UrlDecode, because UrlDecode turns "+" into a space. For example,
                         // "C:\Proj\a+b.ifc" would otherwise come back as "a b.ifc".
-                        string d = "Acb2Zxy01Km";
-                        Uri uri1 = new Uri(currentModel.filePath.Replace("+", d));
-                        Uri uri2 = new Uri(tmp.Replace("+", d));
+                        string plusMarker = "Acb2Zxy01Km";
+                        Uri fileUri = new Uri(currentModel.filePath.Replace("+", plusMarker));
+                        Uri baseUri = new Uri(tmp.Replace("+", plusMarker));
                         // MakeRelativeUri gives a path relative to the working folder. With
                         // workingpath "C:/Proj/" and filePath "C:\Proj\sub\x.ifc" the result is
                         // "sub/x.ifc", percent-escaped until it is decoded on the next line.
-                        filename = uri2.MakeRelativeUri(uri1).ToString();
-                        filename = HttpUtility.UrlDecode(filename).Replace(d, "+");
+                        filename = baseUri.MakeRelativeUri(fileUri).ToString();
+                        filename = HttpUtility.UrlDecode(filename).Replace(plusMarker, "+");
                     }
                     catch
                     {
@@ -508,13 +508,13 @@ namespace IController
                             tmp += "/";
                         // Same "+" marker trick as in getCurrentModelName, so a relative name with
                         // "+" survives the Uri join and the UrlDecode.
-                        string d = "Acb2Zxy01Km";
-                        Uri uriBase = new Uri(tmp.Replace("+", d));
-                        Uri uriFull = new Uri(uriBase, filePath.Replace("+", d));
+                        string plusMarker = "Acb2Zxy01Km";
+                        Uri uriBase = new Uri(tmp.Replace("+", plusMarker));
+                        Uri uriFull = new Uri(uriBase, filePath.Replace("+", plusMarker));
                         // LocalPath turns the joined file Uri back into a Windows path. For
                         // example, base "C:/Proj/" plus "sub/x.ifc" gives "C:\Proj\sub\x.ifc".
                         filePath = uriFull.LocalPath;
-                        filePath = HttpUtility.UrlDecode(filePath).Replace(d, "+");
+                        filePath = HttpUtility.UrlDecode(filePath).Replace(plusMarker, "+");
                     }
                 }
 

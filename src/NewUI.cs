@@ -137,16 +137,16 @@ namespace IController
                 if (wkspath.Contains(":\\") || wkspath.Contains("\\\\"))
                 {
                     //get a relative path from a path given working path
-                    string changestring = "Acb2Zxy01Km";     //change string, line can not contain + char, so replace + to this string
+                    string plusMarker = "Acb2Zxy01Km";     //unlikely character sequence in filename, swapped in for every +
                     // HttpUtility.UrlDecode turns '+' into a space, so a '+' must be swapped out
                     // before decoding and restored afterwards.
-                    Uri fileURI = new Uri(_controller.currentModel.filePath.Replace("+", changestring));
-                    Uri wdsURI = new Uri(wkspath.Replace("+", changestring));
+                    Uri fileURI = new Uri(_controller.currentModel.filePath.Replace("+", plusMarker));
+                    Uri wdsURI = new Uri(wkspath.Replace("+", plusMarker));
                     // The relative URI escapes spaces, e.g. working path "C:\proj\" and file
                     // "C:\proj\m\a b.ifc" give "m/a%20b.ifc", which is decoded to "m/a b.ifc".
                     string modelpath = wdsURI.MakeRelativeUri(fileURI).ToString();
                     modelpath = System.Web.HttpUtility.UrlDecode(modelpath);
-                    modelpath = modelpath.Replace(changestring, "+");
+                    modelpath = modelpath.Replace(plusMarker, "+");
                     txtFile.Text = modelpath;
                 }
                 else
@@ -257,12 +257,12 @@ namespace IController
                 {
                     //get a relative path from a path given working path
                     if (!initPath.EndsWith("/") && !initPath.EndsWith("\\")) initPath += "/";
-                    string changestring = "Acb2Zxy01Km";     //change string, line can not contain + char, so replace + to this string
-                    Uri fileURI = new Uri(file.Replace("+", changestring));
-                    Uri wdsURI = new Uri(initPath.Replace("+", changestring));
+                    string plusMarker = "Acb2Zxy01Km";     //unlikely character sequence in filename, swapped in for every +
+                    Uri fileURI = new Uri(file.Replace("+", plusMarker));
+                    Uri wdsURI = new Uri(initPath.Replace("+", plusMarker));
                     string modelpath = wdsURI.MakeRelativeUri(fileURI).ToString();
                     modelpath = System.Web.HttpUtility.UrlDecode(modelpath);
-                    modelpath = modelpath.Replace(changestring, "+");
+                    modelpath = modelpath.Replace(plusMarker, "+");
                     txtFile.Text = modelpath;
                 }
                 else
@@ -335,12 +335,12 @@ namespace IController
                 {
                     string path = initPath;
                     if (!path.EndsWith("/") && !path.EndsWith("\\")) path+= "/";
-                    string changestring = "Acb2Zxy01Km";     //change string, line can not contain + char, so replace + to this string
-                    Uri wdsURI = new Uri(path.Replace("+", changestring));
-                    Uri fileURI = new Uri(wdsURI,txtFile.Text.Replace("+",changestring));                        
+                    string plusMarker = "Acb2Zxy01Km";     //unlikely character sequence in filename, swapped in for every +
+                    Uri wdsURI = new Uri(path.Replace("+", plusMarker));
+                    Uri fileURI = new Uri(wdsURI,txtFile.Text.Replace("+",plusMarker));                        
                     string filepath = fileURI.LocalPath;
                     filepath = System.Web.HttpUtility.UrlDecode(filepath);
-                    filepath = filepath.Replace(changestring, "+");
+                    filepath = filepath.Replace(plusMarker, "+");
                     createdModel = _controller.getModel(filepath, oldGroups);
                 }
 
@@ -466,12 +466,12 @@ namespace IController
             if (initPath.Contains(":\\"))
             {
                 //get a relative path from a path given working path
-                string changestring = "Acb2Zxy01Km";     //change string, line can not contain + char, so replace + to this string
-                Uri fileURI = new Uri(s.Replace("+", changestring));
-                Uri wdsURI = new Uri(initPath.Replace("+", changestring));
+                string plusMarker = "Acb2Zxy01Km";     //unlikely character sequence in filename, swapped in for every +
+                Uri fileURI = new Uri(s.Replace("+", plusMarker));
+                Uri wdsURI = new Uri(initPath.Replace("+", plusMarker));
                 string modelpath = wdsURI.MakeRelativeUri(fileURI).ToString();
                 modelpath = System.Web.HttpUtility.UrlDecode(modelpath);
-                modelpath = modelpath.Replace(changestring, "+");
+                modelpath = modelpath.Replace(plusMarker, "+");
                 txtFile.Text = modelpath;
                 // After the relative path is built against the full path, initPath is cut back to
                 // the folder of its last backslash, or to empty if there is none.
