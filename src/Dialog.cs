@@ -509,27 +509,27 @@ using IController.Properties;
             
             if (DialogResult.OK == this.openFileDialog1.ShowDialog())
             {
-                string worjingpath = string.Empty;
+                string workingpath = string.Empty;
                 if (_controller != null)
                 {
-                    worjingpath = _controller.workingpath;
+                    workingpath = _controller.workingpath;
                 }
 
                 //convert to relative path
                 String fileName = this.openFileDialog1.FileName;
-                String basePath = worjingpath;
+                String basePath = workingpath;
                 basePath = basePath.Replace("/", "\\");
                 if (fileName.StartsWith(basePath))
                 {
-                    if (worjingpath.Contains(@":\")
-                        || worjingpath.Contains(@"\\"))  //remote path
+                    if (workingpath.Contains(@":\")
+                        || workingpath.Contains(@"\\"))  //remote path
                     {
-                        if (!worjingpath.EndsWith("/") && !worjingpath.EndsWith("\\"))
-                            worjingpath += "/";
+                        if (!workingpath.EndsWith("/") && !workingpath.EndsWith("\\"))
+                            workingpath += "/";
 
                         //attmpt to fix falure in URI parsing due to '+' ---> 
                         String realFileName = fileName;
-                        String realBasePath = worjingpath;
+                        String realBasePath = workingpath;
                         // Every '+' in both paths is swapped for this marker before the Uri
                         // round-trip, because HttpUtility.UrlDecode turns '+' into a space.
                         // Without it, "a+b.ifc" would come back as "a b.ifc". The marker is put
@@ -613,8 +613,8 @@ using IController.Properties;
                 else
                 {  //convert from relative to absolute
 
-                    string absBasePath = worjingpath;
-                    if (!worjingpath.EndsWith("/") && !worjingpath.EndsWith("\\"))
+                    string absBasePath = workingpath;
+                    if (!workingpath.EndsWith("/") && !workingpath.EndsWith("\\"))
                         absBasePath += "/";
                     String plusMarker = "Acb2Zxy01Km";
                     Uri baseUri = new Uri(absBasePath.Replace("+", plusMarker));
@@ -910,20 +910,20 @@ using IController.Properties;
                     (_controller.currentModel.mRotation[1] * 180.0 / Math.PI).ToString(angFormat),
                     (_controller.currentModel.mRotation[2] * 180.0 / Math.PI).ToString(angFormat)).Replace(".", NumberDecimalSeparator);
 
-                string worjingpath = _controller.workingpath;
+                string workingpath = _controller.workingpath;
                 // The working path is given a trailing separator and normalised to backslashes
                 // before the Contains test. Without this, "C:\work" would also match files under
                 // "C:\workshop".
-                if (!worjingpath.EndsWith("/") && !worjingpath.EndsWith("\\"))
-                                worjingpath += "/";
-                worjingpath = worjingpath.Replace("/", @"\");
+                if (!workingpath.EndsWith("/") && !workingpath.EndsWith("\\"))
+                                workingpath += "/";
+                workingpath = workingpath.Replace("/", @"\");
 
                 // A relative path is shown only when the model file lies inside the working folder
                 // and that folder is a drive or UNC path. In every other case the full path is
                 // kept.
-                if (_controller.currentModel.filePath.Contains(worjingpath))
+                if (_controller.currentModel.filePath.Contains(workingpath))
                 {
-                    String basePath = worjingpath;
+                    String basePath = workingpath;
                     if (basePath.Contains(@":\")
                         || basePath.Contains(@"\\"))  //remote path
                     {
@@ -1631,19 +1631,19 @@ using IController.Properties;
             }
 
             // Here the relative path is computed against the current drawing name rather than
-            // against the controller's working path. After the text box is filled, worjingpath is
+            // against the controller's working path. After the text box is filled, drawingPath is
             // trimmed to the drawing's folder, including the trailing backslash, or becomes empty
             // when there is no backslash.
-            string worjingpath = PluginReader.Reader.GetCurrentWDGName();
+            string drawingPath = PluginReader.Reader.GetCurrentWDGName();
 
             //convert to relative path
 
-            if (worjingpath.Contains(@":\"))
+            if (drawingPath.Contains(@":\"))
             {
                 String plusMarker = "Acb2Zxy01Km"; //unlikely character sequence in filename
 
                 Uri fileUri = new Uri(fileToRead.Replace("+", plusMarker));
-                Uri baseUri = new Uri(worjingpath.Replace("+", plusMarker));
+                Uri baseUri = new Uri(drawingPath.Replace("+", plusMarker));
 
                 Uri relUri = baseUri.MakeRelativeUri(fileUri);
                 string relPath = baseUri.MakeRelativeUri(fileUri).ToString();
@@ -1652,11 +1652,11 @@ using IController.Properties;
                 
                 relPath = relPath.Replace(plusMarker, "+");
                 txtFile.Text = relPath;
-                int last = worjingpath.LastIndexOf("\\");
+                int last = drawingPath.LastIndexOf("\\");
                 if (last > 0)
-                    worjingpath = worjingpath.Substring(0, last+1);
+                    drawingPath = drawingPath.Substring(0, last+1);
                 else
-                    worjingpath = string.Empty;
+                    drawingPath = string.Empty;
             }
             else
             {
