@@ -472,9 +472,7 @@ using IController.Properties;
                 + "|" + this.txtRotation.Text;
             transformParameters += "|" + 1;
             transformParameters += "|" + (this.checkBoxCreateSubGroups.Checked ? "1" : "0" );
-            int returnValue = 0;
-            
-            returnValue = _controller.settransformParams(transformParameters);
+            int returnValue = _controller.settransformParams(transformParameters);
             
             // settransformParams reports which part failed to parse: 0 is general, -1 is origin,
             // -2 is scale, -3 is rotation. Any other value counts as valid input.
@@ -541,7 +539,6 @@ using IController.Properties;
                         Uri fileUri = new Uri(realFileName);
                         Uri baseUri = new Uri(realBasePath);
                         
-                        Uri relUri = baseUri.MakeRelativeUri(fileUri);
                         string relPath = baseUri.MakeRelativeUri(fileUri).ToString();
 
 
@@ -574,7 +571,6 @@ using IController.Properties;
                 }
 
 
-                Cursor currentCursor = Cursor.Current;
                 Cursor.Current = Cursors.WaitCursor;
 
                 string fileEngine = cbEngine.Items[cbEngine.SelectedIndex].ToString();
@@ -934,7 +930,6 @@ using IController.Properties;
                         Uri fileUri = new Uri(realFileName);
                         Uri baseUri = new Uri(realBasePath);
                        
-                        Uri relUri = baseUri.MakeRelativeUri(fileUri);
                         string relPath = baseUri.MakeRelativeUri(fileUri).ToString();
                         
                         relPath = HttpUtility.UrlDecode(relPath);
@@ -1552,7 +1547,6 @@ using IController.Properties;
                 // The button is enabled again only after a successful read.
                 btnReload.Enabled = false;
 
-                Cursor currentCursor = Cursor.Current;
                 Cursor.Current = Cursors.WaitCursor;
 
 
@@ -1645,7 +1639,6 @@ using IController.Properties;
                 Uri fileUri = new Uri(fileToRead.Replace("+", plusMarker));
                 Uri baseUri = new Uri(drawingPath.Replace("+", plusMarker));
 
-                Uri relUri = baseUri.MakeRelativeUri(fileUri);
                 string relPath = baseUri.MakeRelativeUri(fileUri).ToString();
                
                 relPath = HttpUtility.UrlDecode(relPath);
@@ -1663,7 +1656,6 @@ using IController.Properties;
                 txtFile.Text = fileToRead;
             }
 
-            Cursor currentCursor = Cursor.Current;
             Cursor.Current = Cursors.WaitCursor;
 
             string fileEngine = cbEngine.Items[cbEngine.SelectedIndex].ToString();
@@ -1729,7 +1721,6 @@ using IController.Properties;
             // from them, so edits to selection or material that were not confirmed with OK are
             // replaced by the model's values.
             _controller.currentModel.GroupBy = cbxSubgroup.Items[cbxSubgroup.SelectedIndex].ToString();
-            string name = cbxSubgroup.Text;
             _controller.currentModel.SortGroup();
             LoadModelData();
 

@@ -38,11 +38,9 @@ namespace IController
             if (currentModel != null)
                 currentModel.MainGroup = MainGroup;
         }
-        public void setReaderEngine(string engine_)
+        public void setReaderEngine(string engine)
         {
-            string engine = engine_;
-            engine = "IFCENGINE";
-            ReaderEngine = engine;
+            ReaderEngine = "IFCENGINE";
             if (currentModel != null)
                 currentModel.enginName = ReaderEngine;
         }
@@ -156,8 +154,7 @@ namespace IController
                 if (str.Length > 0)
                     transformParams = str;
                 // Translate|scale|rotate|autoscale|subgroups
-                string stemp = transformParams;
-                string[] temp = stemp.Split('|');
+                string[] temp = transformParams.Split('|');
                 if (temp.Length < 3) return 1;
                 string[] stemp1 = null;
                 // The configuration is replaced on every call. bCreateSubGroups is set only when a
@@ -463,8 +460,7 @@ namespace IController
                 MISSING_FILE_STATUS status = MISSING_FILE_STATUS.NOT_MISSING;
                 if (filePathName.Length == 0)
                     return status;
-                bool b = System.IO.File.Exists(filePathName);
-                if (!b)
+                if (!System.IO.File.Exists(filePathName))
                 {
                     if (!_missingModels.ContainsKey(filePathName))
                         status = MISSING_FILE_STATUS.MISSING_FIRST;
@@ -557,7 +553,7 @@ namespace IController
                                 }
                             }
                         }
-                        catch (Exception e)
+                        catch (Exception)
                         {
                             dlg.FileName = filePath;
                             if (System.Windows.Forms.DialogResult.OK == dlg.ShowDialog())
@@ -601,7 +597,7 @@ namespace IController
                             return false;
                         }
                     }
-                    catch (Exception e)
+                    catch (Exception)
                     {
                     }
                     return false;

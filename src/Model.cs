@@ -520,15 +520,6 @@ namespace IController
 
                 #region Create User Material (color)
 
-                // Collects the host's material names, without duplicates, for the lookup below.
-                Dictionary<string, string> listExitingMaterial = new Dictionary<string, string>();
-                int i;
-                for (i = 0; i < _controller.materialList.Count; i++)
-                {
-                    if (!listExitingMaterial.ContainsKey(_controller.materialList[i]))
-                        listExitingMaterial.Add(_controller.materialList[i], _controller.materialList[i]);
-                }
-
                 // Adds one user material per colour key the reader found; keys already present
                 // from an earlier read are kept as they were.
                 foreach (KeyValuePair<string, VMColor> color in _reader.newcolors)
@@ -1249,8 +1240,7 @@ namespace IController
                         if (_groups.Find(g => g.name == s.Group) == null)
                         {
                             materialName = "<Object Color>";
-                            MgdPluginGroup group = null;
-                            group = new MgdPluginGroup(s.Group, materialName, CUT_MODE.NO_CUT, GROUP_TYPE.SURFACE, true, false, index);
+                            MgdPluginGroup group = new MgdPluginGroup(s.Group, materialName, CUT_MODE.NO_CUT, GROUP_TYPE.SURFACE, true, false, index);
                             _groups.Add(group);
                             index++;
                         }

@@ -115,7 +115,6 @@ namespace IController
         /// </summary>
         private void NewUI_Load(object sender, EventArgs e)
         {
-            var count = _controller.materialList.Count();
             chkBox_AutoScale.Checked = false;
             txtScale.Enabled = !chkBox_AutoScale.Checked;
             chkBox_AutoScale.Visible = false;
@@ -887,7 +886,6 @@ namespace IController
             {
                 _controller.currentModel.GroupBy = cbxSubgroup.Items[cbxSubgroup.SelectedIndex].ToString();
             }
-            string temp = cbxSubgroup.Text;
             // The groups are sorted for the new grouping before the list is rebuilt from them.
             _controller.currentModel.SortGroup();
             UpdateItemsByGroup();
@@ -912,7 +910,7 @@ namespace IController
                 TreeListViewItem Drive = new TreeListViewItem(group.name);
                 Drive.Checked = group.selected;
                 listViewGroup.Items.Add(Drive);
-                ListViewItem.ListViewSubItem matSub = Drive.SubItems.Add(group.materialName);
+                Drive.SubItems.Add(group.materialName);
             }
         }
 
