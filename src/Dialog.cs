@@ -1755,7 +1755,7 @@ using IController.Properties;
         /// <summary>
         /// A key press closes the open drop-down list.
         /// </summary>
-        private void OnKeyDownOnSubGrgoup(object sender, KeyEventArgs e)
+        private void OnKeyDownOnSubGroup(object sender, KeyEventArgs e)
         {
             if ((sender as ComboBox).DroppedDown)
                 (sender as ComboBox).DroppedDown = false;
@@ -2147,7 +2147,7 @@ using IController.Properties;
             this.cbxSubgroup.TabIndex = 19;
             this.cbxSubgroup.SelectedIndexChanged += new System.EventHandler(this.cbxSubgroup_SelectedIndexChanged);
             this.cbxSubgroup.TextChanged += new System.EventHandler(this.OnSubGroupFilterChange);
-            this.cbxSubgroup.KeyDown += new System.Windows.Forms.KeyEventHandler(this.OnKeyDownOnSubGrgoup);
+            this.cbxSubgroup.KeyDown += new System.Windows.Forms.KeyEventHandler(this.OnKeyDownOnSubGroup);
 
             // 
             // cbEngine

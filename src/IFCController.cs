@@ -154,50 +154,50 @@ namespace IController
                 if (str.Length > 0)
                     transformParams = str;
                 // Translate|scale|rotate|autoscale|subgroups
-                string[] temp = transformParams.Split('|');
-                if (temp.Length < 3) return 1;
-                string[] stemp1 = null;
+                string[] fields = transformParams.Split('|');
+                if (fields.Length < 3) return 1;
+                string[] values = null;
                 // The configuration is replaced on every call. bCreateSubGroups is set only when a
                 // fifth field is present and equals "1".
                 currentConfig = new IFCConfiguration();
                 //translate
-                if (temp[0].Contains(";"))
-                    stemp1 = temp[0].Split(';');
+                if (fields[0].Contains(";"))
+                    values = fields[0].Split(';');
                 else
-                    stemp1 = temp[0].Split(',');
-                if (stemp1.Length >= 3)
+                    values = fields[0].Split(',');
+                if (values.Length >= 3)
                 {
                     // The local decimal separator is changed to "." before parsing. Values are
                     // written straight into the shared arrays, so a failed triple can leave some
                     // axes already changed.
-                    flag &= Model.IsNumeric(stemp1[0].Replace(Dialog.NumberDecimalSeparator, "."),out mPosition[0]);
-                    flag &= Model.IsNumeric(stemp1[1].Replace(Dialog.NumberDecimalSeparator, "."),out mPosition[1]);
-                    flag &= Model.IsNumeric(stemp1[2].Replace(Dialog.NumberDecimalSeparator, "."),out mPosition[2]);
+                    flag &= Model.IsNumeric(values[0].Replace(Dialog.NumberDecimalSeparator, "."),out mPosition[0]);
+                    flag &= Model.IsNumeric(values[1].Replace(Dialog.NumberDecimalSeparator, "."),out mPosition[1]);
+                    flag &= Model.IsNumeric(values[2].Replace(Dialog.NumberDecimalSeparator, "."),out mPosition[2]);
                     // flag is never reset, so after one failure every later triple also fails.
                     if (!flag) return -1;
                 }
                 //scale
-                if (temp[1].Contains(";"))
-                    stemp1 = temp[1].Split(';');
+                if (fields[1].Contains(";"))
+                    values = fields[1].Split(';');
                 else
-                    stemp1 = temp[1].Split(',');
-                if (stemp1.Length >= 3)
+                    values = fields[1].Split(',');
+                if (values.Length >= 3)
                 {
-                    flag &= Model.IsNumeric(stemp1[0].Replace(Dialog.NumberDecimalSeparator, "."),out mScale[0]);
-                    flag &= Model.IsNumeric(stemp1[1].Replace(Dialog.NumberDecimalSeparator, "."),out mScale[1]);
-                    flag &= Model.IsNumeric(stemp1[2].Replace(Dialog.NumberDecimalSeparator, "."),out mScale[2]);
+                    flag &= Model.IsNumeric(values[0].Replace(Dialog.NumberDecimalSeparator, "."),out mScale[0]);
+                    flag &= Model.IsNumeric(values[1].Replace(Dialog.NumberDecimalSeparator, "."),out mScale[1]);
+                    flag &= Model.IsNumeric(values[2].Replace(Dialog.NumberDecimalSeparator, "."),out mScale[2]);
                     if (!flag) return -2;
                 }
                 //rotation
-                if (temp[2].Contains(";"))
-                    stemp1 = temp[2].Split(';');
+                if (fields[2].Contains(";"))
+                    values = fields[2].Split(';');
                 else
-                    stemp1 = temp[2].Split(',');
-                if (stemp1.Length >= 3)
+                    values = fields[2].Split(',');
+                if (values.Length >= 3)
                 {
-                    flag &= Model.IsNumeric(stemp1[0].Replace(Dialog.NumberDecimalSeparator, "."),out mRotation[0]);
-                    flag &= Model.IsNumeric(stemp1[1].Replace(Dialog.NumberDecimalSeparator, "."),out mRotation[1]);
-                    flag &= Model.IsNumeric(stemp1[2].Replace(Dialog.NumberDecimalSeparator, "."),out mRotation[2]);
+                    flag &= Model.IsNumeric(values[0].Replace(Dialog.NumberDecimalSeparator, "."),out mRotation[0]);
+                    flag &= Model.IsNumeric(values[1].Replace(Dialog.NumberDecimalSeparator, "."),out mRotation[1]);
+                    flag &= Model.IsNumeric(values[2].Replace(Dialog.NumberDecimalSeparator, "."),out mRotation[2]);
                     // Degrees are converted to radians before the flag check. For example, 90
                     // becomes about 1.5708.
                     mRotation[0] = mRotation[0] * Math.PI / 180;
@@ -206,14 +206,14 @@ namespace IController
                     if (!flag) return -3;
                 }
                 //auto scale
-                if (temp.Length > 3)
+                if (fields.Length > 3)
                 {
                     // A value that is not a number makes Convert.ToInt32 throw, and the method
                     // returns 0. Only "1" turns auto scale on.
-                    mAutoScale = 1==Convert.ToInt32(temp[3]);
+                    mAutoScale = 1==Convert.ToInt32(fields[3]);
                 }
-                if (temp.Length > 4)
-                    currentConfig.bCreateSubGroups = temp[4] == "1";
+                if (fields.Length > 4)
+                    currentConfig.bCreateSubGroups = fields[4] == "1";
                     
                 if (currentModel != null)
                 {
@@ -485,11 +485,11 @@ namespace IController
         /// Returns true when a model is current. Returns false when the file stays missing or an
         /// exception was shown.
         /// </summary>
-        public bool setModel(string fileX, List<MgdPluginGroup> oldGroups, string mainGroup, string sGroupBy, bool bReadData)
+        public bool setModel(string fileName, List<MgdPluginGroup> oldGroups, string mainGroup, string sGroupBy, bool bReadData)
         {
             try
             {
-                string filePath = fileX;
+                string filePath = fileName;
                 if (!filePath.Contains(":\\"))
                 {
                     //work around to open files with "+" sign
@@ -663,14 +663,14 @@ namespace IController
             }
         }
 
-        public bool getModel(string fileXx, List<MgdPluginGroup> oldGroups)
+        public bool getModel(string fileName, List<MgdPluginGroup> oldGroups)
         {
             try
             {
                 // Slashes are made into backslashes so that the ":\" test and the UNC test work.
                 // UNC paths and paths without a drive working folder are kept unchanged.
-                string fileX = fileXx.Replace('/', '\\');
-                string filePath = fileX;
+                string fileNameDOS = fileName.Replace('/', '\\');
+                string filePath = fileNameDOS;
                 if (!filePath.Contains(":\\"))
                 {
                     //work around to open files with "+" sign
@@ -689,7 +689,7 @@ namespace IController
                             if (pos > 0)
                             {
                                 path = path.Substring(0, pos + 1);
-                                filePath = path + fileX;
+                                filePath = path + fileNameDOS;
                             }
                         }
                     }

@@ -127,35 +127,35 @@ namespace IController
             Boolean _return = true;
             try
             {
-                string[] a = trans.Split('|');
-                string[] b;
-                if (a.Length == 3)
+                string[] fields = trans.Split('|');
+                string[] values;
+                if (fields.Length == 3)
                 {
                     // Position-matrix
-                    if (a[0].Contains(";"))
-                        b = a[0].Split(';');
-                    else b = a[0].Split(',');
-                    if (b.Length >= 3)
+                    if (fields[0].Contains(";"))
+                        values = fields[0].Split(';');
+                    else values = fields[0].Split(',');
+                    if (values.Length >= 3)
                     {
                         // The host's decimal separator is turned into '.' before parsing, so "1,5"
                         // with a ',' separator only works when ';' is the list delimiter.
-                        _return &= IsNumeric(b[0].Replace(Dialog.NumberDecimalSeparator, "."), out mPosition[0]);
-                        _return &= IsNumeric(b[1].Replace(Dialog.NumberDecimalSeparator, "."), out mPosition[1]);
-                        _return &= IsNumeric(b[2].Replace(Dialog.NumberDecimalSeparator, "."), out mPosition[2]);
+                        _return &= IsNumeric(values[0].Replace(Dialog.NumberDecimalSeparator, "."), out mPosition[0]);
+                        _return &= IsNumeric(values[1].Replace(Dialog.NumberDecimalSeparator, "."), out mPosition[1]);
+                        _return &= IsNumeric(values[2].Replace(Dialog.NumberDecimalSeparator, "."), out mPosition[2]);
                         // Values already parsed into mPosition stay written even when a later one
                         // fails.
                         if (!_return) return -1;
                     }
 
                     // Scale-matrix
-                    if (a[1].Contains(";"))
-                        b = a[1].Split(';');
-                    else b = a[1].Split(',');
-                    if (b.Length >= 3)
+                    if (fields[1].Contains(";"))
+                        values = fields[1].Split(';');
+                    else values = fields[1].Split(',');
+                    if (values.Length >= 3)
                     {
-                        _return &= IsNumeric(b[0].Replace(Dialog.NumberDecimalSeparator, "."), out mScale[0]);
-                        _return &= IsNumeric(b[1].Replace(Dialog.NumberDecimalSeparator, "."), out mScale[1]);
-                        _return &= IsNumeric(b[2].Replace(Dialog.NumberDecimalSeparator, "."), out mScale[2]);
+                        _return &= IsNumeric(values[0].Replace(Dialog.NumberDecimalSeparator, "."), out mScale[0]);
+                        _return &= IsNumeric(values[1].Replace(Dialog.NumberDecimalSeparator, "."), out mScale[1]);
+                        _return &= IsNumeric(values[2].Replace(Dialog.NumberDecimalSeparator, "."), out mScale[2]);
                         // A bad scale falls back to 1,1,1 so a later import never multiplies
                         // geometry by a half-parsed or zero scale.
                         if (!_return)
@@ -168,14 +168,14 @@ namespace IController
                     }
 
                     // Rotation-matrix
-                    if (a[2].Contains(";"))
-                        b = a[2].Split(';');
-                    else b = a[2].Split(',');
-                    if (b.Length >= 3)
+                    if (fields[2].Contains(";"))
+                        values = fields[2].Split(';');
+                    else values = fields[2].Split(',');
+                    if (values.Length >= 3)
                     {
-                        _return &= IsNumeric(b[0].Replace(Dialog.NumberDecimalSeparator, "."), out mRotation[0]);
-                        _return &= IsNumeric(b[1].Replace(Dialog.NumberDecimalSeparator, "."), out mRotation[1]);
-                        _return &= IsNumeric(b[2].Replace(Dialog.NumberDecimalSeparator, "."), out mRotation[2]);
+                        _return &= IsNumeric(values[0].Replace(Dialog.NumberDecimalSeparator, "."), out mRotation[0]);
+                        _return &= IsNumeric(values[1].Replace(Dialog.NumberDecimalSeparator, "."), out mRotation[1]);
+                        _return &= IsNumeric(values[2].Replace(Dialog.NumberDecimalSeparator, "."), out mRotation[2]);
                         // Rotation arrives in degrees and is stored in radians, e.g. 90 becomes
                         // about 1.5708. The conversion runs before the failure check, so partly
                         // parsed angles are kept converted.

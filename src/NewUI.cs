@@ -269,7 +269,7 @@ namespace IController
  
                 Cursor.Current = Cursors.WaitCursor;
                 // Requires a valid selection in cbEngine, which NewUI_Load always sets.
-                string iregine = cbEngine.Items[cbEngine.SelectedIndex].ToString();
+                string readerEngine = cbEngine.Items[cbEngine.SelectedIndex].ToString();
                 // Setup new Model for and initialize for readers
                 string sc = txtScale.Text.Trim();
                 if (sc.Length == 0)
@@ -316,14 +316,14 @@ namespace IController
                 // one with the new reader.
                 if (_controller.currentModel != null)
                 {
-                    if (_controller.currentModel.enginName != iregine)
+                    if (_controller.currentModel.enginName != readerEngine)
                     {
                         _controller._models.Remove(_controller.currentModel);
                         _controller.currentModel = null;
                     }
                 }
 
-                _controller.setReaderEngine(iregine);
+                _controller.setReaderEngine(readerEngine);
                 _controller.initModel(txtFile.Text, oldGroups);
                 bool createdModel = false;
                 // A path containing ":\" is absolute; otherwise it is resolved against the working
@@ -487,17 +487,17 @@ namespace IController
 
 
             // Setup new Model for and initialize for readers
-            string iregine = cbEngine.Items[cbEngine.SelectedIndex].ToString();
+            string readerEngine = cbEngine.Items[cbEngine.SelectedIndex].ToString();
             if (_controller.currentModel != null)
             {
-                if (_controller.currentModel.enginName != iregine)
+                if (_controller.currentModel.enginName != readerEngine)
                 {
                     _controller._models.Remove(_controller.currentModel);
                     _controller.currentModel = null;
                 }
             }
             
-            _controller.setReaderEngine(iregine);
+            _controller.setReaderEngine(readerEngine);
             
             _controller.initModel(s, oldGroups);
 
@@ -907,10 +907,10 @@ namespace IController
             for (int i = 0; i < _controller.currentModel.groups.Count; i++)
             {
                 MgdPluginGroup group = _controller.currentModel.groups[i];
-                TreeListViewItem Drive = new TreeListViewItem(group.name);
-                Drive.Checked = group.selected;
-                listViewGroup.Items.Add(Drive);
-                Drive.SubItems.Add(group.materialName);
+                TreeListViewItem groupItem = new TreeListViewItem(group.name);
+                groupItem.Checked = group.selected;
+                listViewGroup.Items.Add(groupItem);
+                groupItem.SubItems.Add(group.materialName);
             }
         }
 
