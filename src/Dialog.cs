@@ -868,20 +868,20 @@ using IController.Properties;
 			// translationParams holds the string built by ValidateUIParameters on an earlier OK.
 			// With fewer than three parts the boxes are left as they are. The create-sub-groups
 			// flag is read only when a fifth part exists, and it defaults to checked otherwise.
-			string[] translationParametres = translationParams.Split(new char[]{'|'});
-            if (translationParametres.Length < 3)
+			string[] translationParameters = translationParams.Split(new char[]{'|'});
+            if (translationParameters.Length < 3)
             {
                 
             }
             else
             {
-                txtOrigo.Text = translationParametres[0];
-                txtScale.Text = translationParametres[1];
-                txtRotation.Text = translationParametres[2];
+                txtOrigo.Text = translationParameters[0];
+                txtScale.Text = translationParameters[1];
+                txtRotation.Text = translationParameters[2];
             }
 
-            if (translationParametres.Length > 4)
-                checkBoxCreateSubGroups.Checked = (translationParametres[4] == "1") ? true : false;
+            if (translationParameters.Length > 4)
+                checkBoxCreateSubGroups.Checked = translationParameters[4] == "1";
             else
                 checkBoxCreateSubGroups.Checked = true;
 
@@ -962,7 +962,7 @@ using IController.Properties;
                 double Ox = 0, Oy = 0, Oz = 0;
                 double Rx = 0, Ry = 0, Rz = 0;
                 double Sx = 1, Sy = 1, Sz = 1;
-                if (translationParametres.Length < 3)
+                if (translationParameters.Length < 3)
                 {
                     txtOrigo.Text = string.Format("{0};{1};{2}", Ox.ToString(lenFormat),
                         Oy.ToString(lenFormat),
@@ -1041,7 +1041,7 @@ using IController.Properties;
         /// </summary>
         private void btnOk_Click(object sender, System.EventArgs e)
         {
-            //Verify mcationUIParameters
+            // Verify the UI parameters
             string transformParameters = string.Empty;
             if (!ValidateUIParameters(ref transformParameters))
                 return;

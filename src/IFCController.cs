@@ -265,7 +265,7 @@ namespace IController
             : base()
         {
             Reader.translations = translations;
-            mPosition = new double[] { 0, 0, 0 }; ;
+            mPosition = new double[] { 0, 0, 0 };
             mScale = new double[] { 1, 1, 1 };
             mRotation = new double[] { 0, 0, 0 };
             dlg = new Dialog(this);

@@ -1145,7 +1145,7 @@ namespace IController
                 builder.Append(System.Environment.NewLine + " " + _controller.translations["Network"] + ": " + imStruct.pipeNetwork.name);
                 // Circle and rectangle structures are told apart by the runtime type name. For
                 // circles, getHeight is shown as the diameter.
-                if ((imStruct).GetType().Name == "CircleStruct")
+                if (imStruct.GetType().Name == "CircleStruct")
                 {
                     builder.Append(System.Environment.NewLine + " " + _controller.translations["Type"] + ": Circle");
                     builder.Append(System.Environment.NewLine + " " + _controller.translations["Diameter"] + ": " + string.Format("{0:0.000}", imStruct.getHeight()));
