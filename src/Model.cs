@@ -975,8 +975,6 @@ namespace IController
         {
             fixed (char* str = s)
             {
-                char* chPtr = str;
-
                 // The two seeds start equal; the loop folds the characters into hash1 and hash2 in
                 // alternating pairs, reading two UTF-16 chars at a time as one int. The result is
                 // stable across runs and processes, unlike string.GetHashCode, so the same surface
@@ -984,7 +982,7 @@ namespace IController
                 int hash1 = (5381 << 16) + 5381;
                 int hash2 = hash1;
 
-                int* numPtr = (int*)chPtr;
+                int* numPtr = (int*)str;
                 // Each pass consumes up to four chars: two into hash1, two into hash2. For a
                 // 5-char ID, the first pass reads chars 0-3, and the second pass (i = 1) folds
                 // chars 4 and the terminator into hash1, then breaks.

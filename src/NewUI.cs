@@ -602,11 +602,11 @@ namespace IController
                 int r = 1;
                 for (int j = 0; j < listViewGroup.Items.Count; j++)
                 {
-                    TreeListViewItem i = listViewGroup.Items[j];
+                    TreeListViewItem item = listViewGroup.Items[j];
 
-                    string groupName = i.SubItems[iGName].Text;
-                    string materialName = i.SubItems[iGMaterial].Text;
-                    bool selected = i.Checked;
+                    string groupName = item.SubItems[iGName].Text;
+                    string materialName = item.SubItems[iGMaterial].Text;
+                    bool selected = item.Checked;
 
                     // r grows by one per row and by one more per checked row, e.g. rows checked,
                     // unchecked, checked get 1, 3 and 4.
