@@ -525,7 +525,7 @@ using IController.Properties;
                         if (!workingpath.EndsWith("/") && !workingpath.EndsWith("\\"))
                             workingpath += "/";
 
-                        //attmpt to fix falure in URI parsing due to '+' ---> 
+                        //attempt to fix failure in URI parsing due to '+' ---> 
                         String realFileName = fileName;
                         String realBasePath = workingpath;
                         // Every '+' in both paths is swapped for this marker before the Uri

@@ -1257,7 +1257,7 @@ namespace IController
                         }
                     }
 
-                    //Sortting group
+                    //Sorting group
                     for (i = 0; i < _groups.Count - 1; i++)
                     {
                         for (int j = i + 1; j < _groups.Count; j++)
